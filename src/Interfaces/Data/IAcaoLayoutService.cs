@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Coletor_Galdelia.Interfaces.Data
+{
+    public interface IAcaoLayoutService
+    {
+        Task<string?> BuscarCaminhoLayoutAsync(string nomeAcao);
+    }
+}
