@@ -464,6 +464,16 @@ namespace Coletor_Galdelia.ViewModels
 
         private async void CarregarColunasDoServidor()
         {
+            try
+            {
+                // Colunas da tabela de produtos do servidor, até que uma operação seja vinculada
+                var colunas = await _remoteDb.ObterColunasDaConsultaAsync("SELECT * FROM produtos");
+
+                ColunasDisponiveis.Clear();
+                foreach (var col in colunas)
+                    ColunasDisponiveis.Add(col);
+            }
+            catch { /* Ignora erro silenciosamente se o servidor estiver fora */ }
         }
         private async void AbrirProjeto()
         {

@@ -21,6 +21,9 @@ namespace Coletor_Galdelia.Views
             // Inicializa os setores do banco de dados
             Helpers.Data.DatabaseConfig.InicializarBancoDeDados();
 
+            // Cópia de segurança do banco local a cada abertura
+            new Services.Data.BackupService().ExecuteBackup();
+
             // Verifica e processa o arquivo config.ini
             VerificarEProcessarConfigIni();
 
@@ -91,11 +94,11 @@ namespace Coletor_Galdelia.Views
             var linhas = System.IO.File.ReadAllLines(caminhoIni);
             foreach (var linha in linhas)
             {
-                if (linha.Trim().StartsWith("RPO="))
+                string linhaLimpa = linha.Trim();
+                if (linhaLimpa.StartsWith("RPO="))
                 {
-                    // Substring(4) skips the "RPO=" prefix, but it indexes the untrimmed line, so
-                    // leading spaces before the key shift the cut.
-                    valorRpo = linha.Substring(4).Trim();
+                    // Substring(4) skips the "RPO=" prefix of the trimmed line.
+                    valorRpo = linhaLimpa.Substring(4).Trim();
                     break;
                 }
             }

@@ -152,6 +152,7 @@ namespace Coletor_Galdelia.Services.Data
                 var resumo = sql.Replace("\n", " ").Replace("\r", " ").Trim();
                 // Summaries are cut at 160 characters plus "...".
                 if (resumo.Length > 160) resumo = resumo.Substring(0, 160) + "...";
+                System.Diagnostics.Debug.WriteLine($"[Rota] {rota} -> {resumo}");
             }
             catch
             {
