@@ -65,6 +65,9 @@ namespace Coletor_Galdelia
                 MessageBox.Show("Este aplicativo não pode ser executado diretamente.\n\nPor favor, utilize o 'Coletor Launcher' oficial para iniciar o sistema.", "Segurança GaldeLia", MessageBoxButton.OK, MessageBoxImage.Error);
                 // Correção CS8602: Uso do operador de null-forgiving para Application.Current
                 Application.Current!.Shutdown();
+                // The StartupUri setter refuses null, so the start navigation to MainWindow is
+                // cancelled instead; WPF runs it after OnStartup even when Shutdown was called.
+                Navigating += (_, args) => args.Cancel = true;
                 // Returning here skips base.OnStartup and the container setup, so ServiceProvider
                 // stays unassigned.
                 return;

@@ -1,7 +1,8 @@
 // Stand-in for the company's central API, which cannot be had here. Serves only what the
 // program's ApiService calls, from the local MariaDB of stubs/mariadb/newsyste.sql:
 //   POST /app/softwares/coletor/v1/login    {rpo, cpf, senha} -> data.token, data.usuario
-//   GET  /app/softwares/coletor/v1/produto  ?id= | ?ean= | ?sku=  (Bearer token) -> data
+//   GET  /app/softwares/coletor/v1/produto  ?id= | ?ean= | ?sku= | ?q=&page=&per_page= | ?ids=1,2
+//                                            (Bearer token) -> data
 // Start: dotnet run --project stubs/ApiColetor --urls http://127.0.0.1:5080
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
@@ -78,14 +79,35 @@ app.MapGet("/app/softwares/coletor/v1/produto", async (HttpRequest request) =>
         return Results.Json(new { erro = "Sessão inválida ou expirada." }, statusCode: 401);
 
     // Só as chaves que o ApiService usa; o nome da coluna vem desta lista, nunca da requisição
-    string? coluna = new[] { "id", "ean", "sku" }.FirstOrDefault(c => request.Query.ContainsKey(c));
+    string? coluna = new[] { "id", "ean", "sku", "q", "ids" }.FirstOrDefault(c => request.Query.ContainsKey(c));
     if (coluna == null)
-        return Results.Json(new { erro = "Informe id, ean ou sku." }, statusCode: 400);
+        return Results.Json(new { erro = "Informe id, ean, sku, q ou ids." }, statusCode: 400);
 
     await using var conn = new MySqlConnection(Conexao($"newsyste_{rpo}"));
     await conn.OpenAsync();
-    using var cmd = new MySqlCommand($"SELECT * FROM produtos WHERE {coluna} = @valor", conn);
-    cmd.Parameters.AddWithValue("@valor", request.Query[coluna].ToString());
+    using var cmd = new MySqlCommand("", conn);
+    if (coluna == "q")
+    {
+        // Termo dentro da descrição, do ean ou do sku; uma página de per_page linhas, por id
+        int pagina = int.TryParse(request.Query["page"], out var p) && p > 0 ? p : 1;
+        int porPagina = int.TryParse(request.Query["per_page"], out var n) && n > 0 ? n : 20;
+        cmd.CommandText = "SELECT * FROM produtos WHERE descricao LIKE @termo OR ean LIKE @termo OR sku LIKE @termo ORDER BY id LIMIT @limite OFFSET @inicio";
+        cmd.Parameters.AddWithValue("@termo", $"%{request.Query["q"]}%");
+        cmd.Parameters.AddWithValue("@limite", porPagina);
+        cmd.Parameters.AddWithValue("@inicio", (pagina - 1) * porPagina);
+    }
+    else if (coluna == "ids")
+    {
+        // Um parâmetro por id da lista separada por vírgulas
+        var ids = request.Query["ids"].ToString().Split(',').Select(i => int.TryParse(i, out var id) ? id : 0).ToList();
+        cmd.CommandText = $"SELECT * FROM produtos WHERE id IN ({string.Join(",", ids.Select((_, i) => "@id" + i))}) ORDER BY id";
+        for (int i = 0; i < ids.Count; i++) cmd.Parameters.AddWithValue("@id" + i, ids[i]);
+    }
+    else
+    {
+        cmd.CommandText = $"SELECT * FROM produtos WHERE {coluna} = @valor";
+        cmd.Parameters.AddWithValue("@valor", request.Query[coluna].ToString());
+    }
 
     var linhas = new List<Dictionary<string, object?>>();
     await using var reader = await cmd.ExecuteReaderAsync();

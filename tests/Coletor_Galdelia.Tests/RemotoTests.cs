@@ -93,6 +93,26 @@ namespace Coletor_Galdelia.Tests
         }
 
         [Fact]
+        public async Task BuscaPorTermoPaginadaEPorLoteDeIds()
+        {
+            await Preparar();
+            try
+            {
+                Assert.True((await ApiService.LoginAsync("loja1", "11122233344", "senha123")).ok);
+                static string Ids(DataTable dt) => string.Join(",", dt.AsEnumerable().Select(l => l["id"].ToString()));
+
+                Assert.Equal("1,2", Ids(await ApiService.BuscarProdutosAsync("CA")));
+                Assert.Equal("2", Ids(await ApiService.BuscarProdutosAsync("CA", pagina: 2, porPagina: 1)));
+                Assert.Equal("1,3", Ids(await ApiService.ObterProdutosPorIdsAsync(new[] { 3, 1 })));
+                Assert.Equal(0, (await ApiService.BuscarProdutosAsync("inexistente")).Rows.Count);
+            }
+            finally
+            {
+                ApiService.Logout();
+            }
+        }
+
+        [Fact]
         public async Task EditorCarregaColunasDoServidorEDaOperacaoVinculada()
         {
             var db = await Preparar();

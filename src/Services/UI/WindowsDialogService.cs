@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Coletor_Galdelia.Helpers.UI;
 using Coletor_Galdelia.Interfaces.UI;
 using Coletor_Galdelia.Models.Editor;
 using Coletor_Galdelia.Views;
@@ -23,7 +24,7 @@ namespace Coletor_Galdelia.Services.UI
         public void MostrarEditorLayout()
         {
             var editor = _serviceProvider.GetRequiredService<EditorEtiquetaView>();
-            editor.ShowDialog();
+            DialogHelper.ShowDialogWithBackdrop(editor);
         }
 
         public string? PedirNomeLayout()
