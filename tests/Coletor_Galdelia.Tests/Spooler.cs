@@ -1,7 +1,7 @@
 using System.Drawing.Printing;
-using Xunit;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using Xunit;
 
 namespace Coletor_Galdelia.Tests
 {
