@@ -110,8 +110,8 @@ namespace Coletor_Galdelia.ViewModels
             SalvarCommand = new RelayCommand(async () => await SalvarConfiguracoesAsync());
 
             // This call is not awaited, so the constructor returns before the settings are read;
-            // the properties hold their field defaults until the load finishes, and any load error
-            // is swallowed inside.
+            // the properties hold their field defaults until the load finishes, and a load error
+            // is shown to the user.
             CarregarDadosAsync();
         }
 
@@ -164,7 +164,10 @@ namespace Coletor_Galdelia.ViewModels
                     IsLeituraInstantanea = dtLeit.Rows[0]["Valor"].ToString() == "True";
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                NotificationService.ShowError("Erro ao carregar configurações: " + ex.Message);
+            }
         }
 
         private async Task SalvarConfiguracoesAsync()

@@ -436,7 +436,7 @@ namespace Coletor_Galdelia.ViewModels
                     });
                 }
             }
-            catch { /* Ignora erro silenciosamente se banco estiver bloqueado */ }
+            catch (Exception ex) { NotificationService.ShowError("Erro ao carregar as operações: " + ex.Message); }
         }
 
         private async void CarregarColunasDaOperacao(int operacaoId)
@@ -459,7 +459,11 @@ namespace Coletor_Galdelia.ViewModels
                         ColunasDisponiveis.Add(col);
                 }
             }
-            catch { /* Ignora erro silenciosamente se o banco estiver bloqueado */ }
+            catch (Exception ex)
+            {
+                ColunasDisponiveis.Clear();
+                NotificationService.ShowError("Erro ao carregar as colunas da operação: " + ex.Message);
+            }
         }
 
         private async void CarregarColunasDoServidor()

@@ -87,7 +87,7 @@ namespace Coletor_Galdelia.ViewModels
                 {
                     var dtSenha = await _localDb.ObterDataTableAsync("SELECT Valor FROM Configuracoes WHERE Chave = 'Offline_SenhaPlain'");
                     if (dtSenha.Rows.Count > 0)
-                        Senha = dtSenha.Rows[0]["Valor"].ToString() ?? "";
+                        Senha = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(dtSenha.Rows[0]["Valor"].ToString() ?? ""), null, DataProtectionScope.CurrentUser));
 
                     if (!string.IsNullOrEmpty(UsuarioCpf) && !string.IsNullOrEmpty(Senha))
                         await ExecutarLoginAsync();
@@ -165,7 +165,8 @@ namespace Coletor_Galdelia.ViewModels
                 await SalvarConfiguracaoLocal("UsuarioLogadoId", idUsuario.ToString());
                 await SalvarConfiguracaoLocal("Offline_CPF", UsuarioCpf);
                 await SalvarConfiguracaoLocal("Offline_Senha", GerarHashMd5(Senha));
-                await SalvarConfiguracaoLocal("Offline_SenhaPlain", Senha);
+                // Senha do login automático cifrada para o usuário do Windows (DPAPI), nunca em texto puro
+                await SalvarConfiguracaoLocal("Offline_SenhaPlain", Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(Senha), null, DataProtectionScope.CurrentUser)));
 
                 NotificationService.ShowSuccess("Login ONLINE realizado com sucesso!");
                 AoLogarComSucesso?.Invoke();

@@ -77,16 +77,23 @@ namespace Coletor_Galdelia.ViewModels
 
         private async void CarregarOperacoesAsync()
         {
-            var operacoes = await _operacaoService.ObterTodasOperacoesAsync();
-            foreach (var operacao in operacoes)
+            try
             {
-                ListaOperacoes.Add(operacao);
-            }
+                var operacoes = await _operacaoService.ObterTodasOperacoesAsync();
+                foreach (var operacao in operacoes)
+                {
+                    ListaOperacoes.Add(operacao);
+                }
 
-            if (ListaOperacoes.Count > 0) 
+                if (ListaOperacoes.Count > 0) 
+                {
+                    OperacaoSelecionada = ListaOperacoes[0];
+                    Status = "Pronto. Aguardando Bipagem...";
+                }
+            }
+            catch (Exception ex)
             {
-                OperacaoSelecionada = ListaOperacoes[0];
-                Status = "Pronto. Aguardando Bipagem...";
+                Status = $"Erro ao carregar as operações: {ex.Message}";
             }
         }
 
@@ -149,7 +156,7 @@ namespace Coletor_Galdelia.ViewModels
                         var dtPrinter = await _localDb.ObterDataTableAsync("SELECT Valor FROM Configuracoes WHERE Chave = 'ImpressoraPadrao'");
                         if (dtPrinter.Rows.Count > 0) nomeImpressoraDinamica = dtPrinter.Rows[0]["Valor"].ToString() ?? "";
                     }
-                    catch { }
+                    catch (Exception ex) { throw new Exception($"Falha ao ler a impressora configurada: {ex.Message}", ex); }
 
                     if (string.IsNullOrEmpty(nomeImpressoraDinamica))
                     {
@@ -172,7 +179,7 @@ namespace Coletor_Galdelia.ViewModels
                         NotificationService.ShowError(msgErro);
                     }
                 }
-                else if (dadosParaImprimir != null)
+                else
                 {
                     Status = "Operação concluída com sucesso!";
                     NotificationService.ShowSuccess($"Ação executada para {codigoLido}.");

@@ -23,8 +23,8 @@ namespace Coletor_Galdelia.Tests
 
         [Theory]
         [InlineData("ZPL", "^XA", "^PW400", "^LL240", "^FO16,24", "^A0N,30,30^FB300,1,0,L,0^FD{DESCRICAO}^FS", "^FO16,8", "^FB200,2,0,C,0^FDLinha longa^FS", "^XZ")]
-        [InlineData("TSPL", "SIZE 50 mm,30 mm", "GAP 2 mm,0 mm", "DIRECTION 1", "TEXT 16,24,\"0\",0,2,2,\"{DESCRICAO}\"", "BLOCK 16,8,200,60,\"0\",0,2,2,1,\"Linha longa\"", "PRINT 1")]
-        [InlineData("PPLB", "SIZE 50 mm,30 mm", "GAP 2 mm,0 mm", "CLS", "TEXT 16,24,\"0\",0,2,2,\"{DESCRICAO}\"", "BLOCK 16,8,200,60,\"0\",0,2,2,1,\"Linha longa\"", "PRINT 1")]
+        [InlineData("TSPL", "SIZE 50 mm,30 mm", "GAP 2 mm,0 mm", "DIRECTION 1", "TEXT 16,24,\"0\",0,2,2,\"{DESCRICAO}\"", "BLOCK 16,8,200,60,\"0\",0,2,2,2,\"Linha longa\"", "PRINT 1")]
+        [InlineData("PPLB", "SIZE 50 mm,30 mm", "GAP 2 mm,0 mm", "CLS", "TEXT 16,24,\"0\",0,2,2,\"{DESCRICAO}\"", "BLOCK 16,8,200,60,\"0\",0,2,2,2,\"Linha longa\"", "PRINT 1")]
         [InlineData("epl", "q400", "Q240,16", "A16,24,0,4,2,2,N,\"{DESCRICAO}\"", "A16,8,0,4,2,2,N,\"Linha longa\"", "P1")]
         [InlineData("PPLA", "q400", "Q240,16", "A16,24,0,4,2,2,N,\"{DESCRICAO}\"", "A16,8,0,4,2,2,N,\"Linha longa\"", "P1")]
         [InlineData("DPL", "A16,24,0,3,1,1,N,\"{DESCRICAO}\"", "A16,8,0,3,1,1,N,\"Linha longa\"", "P1")]

@@ -1,5 +1,7 @@
 using Coletor_Galdelia.Models.Operacao;
 using Coletor_Galdelia.Services.Data;
+using Coletor_Galdelia.ViewModels;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Coletor_Galdelia.Tests
@@ -36,6 +38,23 @@ namespace Coletor_Galdelia.Tests
             Assert.Empty(await servico.ObterTodasOperacoesAsync());
             var acoes = await db.ObterDataTableAsync("SELECT * FROM AcoesOperacao");
             Assert.Equal(0, acoes.Rows.Count);
+        }
+
+        [Fact]
+        public async Task FalhaAoCarregarOperacoesApareceNoStatus()
+        {
+            var db = BancoLocal.Novo();
+            await db.ExecutarComandoAsync("DROP TABLE AcoesOperacao; DROP TABLE Operacoes;");
+            try
+            {
+                using var provider = InicioTests.ServicosDoApp();
+                var operacoes = provider.GetRequiredService<OperacoesViewModel>();
+                await BancoLocal.Esperar(() => operacoes.Status.StartsWith("Erro ao carregar as operações"));
+            }
+            finally
+            {
+                BancoLocal.Novo();
+            }
         }
     }
 }

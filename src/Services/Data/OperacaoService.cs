@@ -49,7 +49,7 @@ namespace Coletor_Galdelia.Services.Data
                         Id = Convert.ToInt32(acaoRow["Id"]),
                         OperacaoId = op.Id,
                         Ordem = Convert.ToInt32(acaoRow["Ordem"]),
-                        Tipo = acaoRow["Tipo"].ToString() ?? "EXECUTE",
+                        Tipo = acaoRow["Tipo"] as string ?? "EXECUTE",
                         Nome = acaoRow["Nome"].ToString() ?? "",
                         QuerySql = acaoRow["QuerySql"].ToString() ?? ""
                     });

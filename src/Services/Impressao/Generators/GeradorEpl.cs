@@ -43,7 +43,7 @@ namespace Coletor_Galdelia.Services.Impressao.Generators
                         {
                             // B prints the human-readable text under the bars and N hides it.
                             string showText = item.MostrarTextoBarcode ? "B" : "N";
-                            sb.AppendLine($"B{x},{y},0,E80,{item.LarguraModulo},{item.LarguraModulo * 2},{item.AlturaBarcode},{showText},\"{item.Valor}\"");
+                            sb.AppendLine($"B{x},{y},0,E30,{item.LarguraModulo},{item.LarguraModulo * 2},{item.AlturaBarcode},{showText},\"{item.Valor}\"");
                         }
                         else
                         {

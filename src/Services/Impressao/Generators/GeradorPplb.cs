@@ -40,7 +40,7 @@ namespace Coletor_Galdelia.Services.Impressao.Generators
                             // 1 prints the human-readable text and 0 hides it.
                             int showText = item.MostrarTextoBarcode ? 1 : 0;
                             // BARCODE X,Y,Tipo,Altura,ShowText,Rotacao,Multiplier(?),LarguraFina,"Dado"
-                            sb.AppendLine($"BARCODE {x},{y},\"E30\",{item.AlturaBarcode},{showText},0,{item.LarguraModulo},{item.LarguraModulo * 2},\"{item.Valor}\"");
+                            sb.AppendLine($"BARCODE {x},{y},\"EAN13\",{item.AlturaBarcode},{showText},0,{item.LarguraModulo},{item.LarguraModulo * 2},\"{item.Valor}\"");
                         }
                         else
                         {
@@ -62,9 +62,9 @@ namespace Coletor_Galdelia.Services.Impressao.Generators
                             // The block height is the font size times the line count; for example
                             // size 20 with 3 lines gives 60.
                             int calc_Height = item.TamanhoFonte * item.MaxLinhas;
-                            // C maps to 1 and R to 2; anything else, including J, becomes left
+                            // C maps to 2 and R to 3; anything else, including J, becomes left
                             // (0).
-                            int align = item.Alinhamento == "C" ? 1 : (item.Alinhamento == "R" ? 2 : 0);
+                            int align = item.Alinhamento == "C" ? 2 : (item.Alinhamento == "R" ? 3 : 0);
                             
                             sb.AppendLine($"BLOCK {x},{y},{calc_Width},{calc_Height},\"0\",0,{multiplicador},{multiplicador},{align},\"{item.Valor}\"");
                         }

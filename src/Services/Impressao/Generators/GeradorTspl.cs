@@ -63,11 +63,11 @@ namespace Coletor_Galdelia.Services.Impressao.Generators
                             int calc_Width = (int)Math.Round(item.LarguraBox);
                             // For example size 24 with 2 lines gives a 48-tall block.
                             int calc_Height = item.TamanhoFonte * item.MaxLinhas; // 1 linha = Height da caixa
-                            // Unlike PPLB, J is recognized here and maps to 3 (justified).
+                            // Unlike PPLB, J is recognized here and maps to 4 (justified).
                             int align = 0; // Esquerda (L)
-                            if (item.Alinhamento == "C") align = 1; // Centralizado
-                            else if (item.Alinhamento == "R") align = 2; // Direita
-                            else if (item.Alinhamento == "J") align = 3; // Justificado
+                            if (item.Alinhamento == "C") align = 2; // Centralizado
+                            else if (item.Alinhamento == "R") align = 3; // Direita
+                            else if (item.Alinhamento == "J") align = 4; // Justificado
                             
                             sb.AppendLine($"BLOCK {x},{y},{calc_Width},{calc_Height},\"0\",0,{multiplicador},{multiplicador},{align},\"{item.Valor}\"");
                         }
